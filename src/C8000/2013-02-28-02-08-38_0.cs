@@ -1,0 +1,289 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using IA.Common.StandardCommunication;
+using Bulk;
+using TestLibrary;
+
+namespace C8000
+{
+    public class Data
+    {
+        private UInt16 id = 0x8000;
+        
+        
+        
+        public UInt16 Id
+        {
+            get { return id; }
+            set { id = value; }
+        }
+
+
+
+        #region properties
+
+
+
+
+        #endregion
+
+        #region bulk
+        public Bulk.Bulk bulk;
+
+        #endregion
+
+
+        public Data()
+        {
+            SetParameters();
+        }
+
+
+
+        public void SetParameters()
+        {
+
+
+
+
+
+        }
+
+        public void SetParameters(Parameters parameters)
+        {
+
+            parameters.Position = 0;
+
+        }
+
+
+
+        public void SetReplyParameters(Parameters parameters)
+        {
+            parameters.Position = 0;
+
+        }
+
+
+        public Parameters GetParameters()
+        {
+            Parameters parameters = new Parameters();
+
+
+
+            return parameters;
+
+        }
+        public Parameters GetReplyParameters()
+        {
+            Parameters parameters = new Parameters();
+
+
+
+
+            return parameters;
+
+        }
+    }
+
+
+
+    public class Args : EventArgs
+    {
+        public Data Data;
+
+        public Args(Data t)
+        {
+            Data = t;
+        }
+    }
+
+
+    public class C8000
+    {
+        private CmdQueue cmdQueue = null; //use Send(...) to enqueue data.
+        private IStandardCommunication communication = null;
+
+        public C8000()
+        {
+            communication = null;
+            cmdQueue = null;
+        }
+        public C8000(ref IStandardCommunication comm,ref CmdQueue cmdQueue)
+        {
+            communication = comm;
+            this.cmdQueue = cmdQueue;
+        }
+
+
+        #region Sendfunctions
+        public Data Send(Data data,bool isBlocking =true)
+        {
+            Parameters parameters = data.GetParameters();
+
+            if (data.bulk == null)
+            {
+                // 'bulk' is optional in functions to send, receive, and announce data.
+                // Hence, a null value for 'bulk' may mean (1) the function should throw an error, or (2) the function does not support bulk within the current configurations
+                throw new InvalidOperationException("bulk = null is not allowed when sending bulk data");               
+            }
+
+            CmdCallback callback = Callback;
+
+            CmdEntry cmd = new CmdEntry(data.Id, parameters, data.bulk.GetStream(), data.bulk.GetStreamLength(), callback,isBlocking);
+
+            cmdQueue.Enqueue(cmd);
+
+            if (isBlocking && cmdHandled.WaitOne(2500))
+            {
+                if (cmdQueue.LatestException != null)
+                {
+                    throw cmdQueue.LatestException;
+                }
+                else
+                {
+                    return this.blockingData;
+                }
+            }
+            return data;
+        }
+        public Data Send(string bulkPath, bool isBlocking = true)
+        {
+            Data data = new Data();
+            data.bulk = new Bulk.Bulk();
+            data.bulk.FromFile(bulkPath);
+            return Send(data, isBlocking);
+        }
+        
+        public Data Send(byte[] bulk, bool isBlocking = true)
+        {
+            Data data = new Data();
+            data.bulk = new Bulk.Bulk(bulk);
+            return Send(data, isBlocking);
+        }
+        public Data Send(sbyte[] bulk, bool isBlocking = true)
+        {
+            Data data = new Data();
+            data.bulk = new Bulk.Bulk(bulk);
+            return Send(data, isBlocking);
+        }
+        public Data Send(UInt16[] bulk, bool isBlocking = true)
+        {
+            Data data = new Data();
+            data.bulk = new Bulk.Bulk(bulk);
+            return Send(data, isBlocking);
+        }
+        public Data Send(Int16[] bulk, bool isBlocking = true)
+        {
+            Data data = new Data();
+            data.bulk = new Bulk.Bulk(bulk);
+            return Send(data, isBlocking);
+        }
+        public Data Send(UInt32[] bulk, bool isBlocking = true)
+        {
+            Data data = new Data();
+            data.bulk = new Bulk.Bulk(bulk);
+            return Send(data, isBlocking);
+        }
+        public Data Send(Int32[] bulk, bool isBlocking = true)
+        {
+            Data data = new Data();
+            data.bulk = new Bulk.Bulk(bulk);
+            return Send(data, isBlocking);
+        }
+        public Data Send(UInt64[] bulk, bool isBlocking = true)
+        {
+            Data data = new Data();
+            data.bulk = new Bulk.Bulk(bulk);
+            return Send(data, isBlocking);
+        }
+        public Data Send(Int64[] bulk, bool isBlocking = true)
+        {
+            Data data = new Data();
+            data.bulk = new Bulk.Bulk(bulk);
+            return Send(data, isBlocking);
+        }
+        public Data Send(Single[] bulk, bool isBlocking = true)
+        {
+            Data data = new Data();
+            data.bulk = new Bulk.Bulk(bulk);
+            return Send(data, isBlocking);
+        }
+        public Data Send(Double[] bulk, bool isBlocking = true)
+        {
+            Data data = new Data();
+            data.bulk = new Bulk.Bulk(bulk);
+            return Send(data, isBlocking);
+        }
+        #endregion
+
+
+
+        private EventHandler<Args> _Handler = null;
+        public event EventHandler<Args> Handler
+        {
+            add
+            {
+                EventHandler<Args> oldHandler;
+                EventHandler<Args> assumedValue;
+
+                oldHandler = _Handler;
+
+                do
+                {
+                    assumedValue = oldHandler;
+                    EventHandler<Args> newHandler = (EventHandler<Args>)Delegate.Combine(
+                            assumedValue, value);
+
+                    oldHandler = System.Threading.Interlocked.CompareExchange(ref _Handler, newHandler, assumedValue);
+
+                } while (oldHandler != assumedValue);
+            }
+            remove
+            { 
+                EventHandler<Args> oldHandler;
+                EventHandler<Args> assumedValue;
+
+                oldHandler = _Handler;
+
+                do
+                {
+                    assumedValue = oldHandler;
+                    EventHandler<Args> newHandler = (EventHandler<Args>)Delegate.Remove(
+                            assumedValue, value);
+
+                    oldHandler = System.Threading.Interlocked.CompareExchange(ref _Handler, newHandler, assumedValue);
+
+                } while (oldHandler != assumedValue);
+            }
+        }
+
+        Data blockingData;
+        AutoResetEvent cmdHandled = new AutoResetEvent(false);
+
+
+        public void Callback(ushort id, Parameters parameters, Parameters replyParameters, System.IO.Stream bulk, int bulkLength, bool isBlocking)
+        {
+            Data data = new Data();
+            data.Id = id;
+            data.SetParameters(parameters);
+            data.SetReplyParameters(replyParameters);
+
+            if (isBlocking)
+            {
+                blockingData = data;
+                cmdHandled.Set();
+
+            }
+            else  if (_Handler != null)
+            {
+
+                Args args = new Args(data);
+                _Handler(this, args);
+            }
+        }
+    }
+
+
+}
