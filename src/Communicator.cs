@@ -6,7 +6,6 @@ using System.IO;
 using IA.Common.StandardCommunication;
 using IA.Common.StandardCommunication.Tools;
 using IA.Common.UsbCommunication;
-using CommandQueue;
 
 
 namespace TestLibrary {

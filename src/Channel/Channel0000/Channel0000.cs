@@ -3,11 +3,7 @@ using System.Threading;
 using System.IO;
 using IA.Common.StandardCommunication;
 using TestLibrary;
-using Progeval;
 
-
-// Change here to generate code for other platforms
-using Platform = UsbCommunication.Communications;
 
 namespace C07A3
 {

@@ -3,11 +3,7 @@ using System.Threading;
 using System.IO;
 using IA.Common.StandardCommunication;
 using TestLibrary;
-using Progeval;
 using IMP = Bulk.Bulk;
-
-// Change here to generate code for other platforms
-using Platform = UsbCommunication.Communications;
 
 namespace C4003
 {
@@ -194,7 +190,7 @@ namespace C4003
 		{
 			Data d = new Data(p0Module);
             d.bulk = new IMP();
-			Send(d, isBlocking);
+			d = Send(d, isBlocking);
 			d.bulk.ToFile(bulkPath);
 			return d;
 		}

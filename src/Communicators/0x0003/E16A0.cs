@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using IA.Common.StandardCommunication;
-using IA.Common.CommunicationTools;
 using E16A1;
 
 namespace E16A0
@@ -32,11 +31,11 @@ namespace E16A0
         public void OnEvent(UInt16 id, ref IA.Common.StandardCommunication.Parameters parameters, System.IO.Stream bulk, Int32 bulkLength)
         {   
             // Read 
-            E16A1.Data args = new E16A1.Data();
+            Data args = new Data();
             args.Id = id;
             args.SetParameters(parameters);
 
-            E16A1.Args eventArgs = new E16A1.Args(args);
+            Args eventArgs = new Args(args);
 
             // Command
             if (_Handler != null)

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Threading;
 using IA.Common.StandardCommunication;
-using IA.Common.CommunicationTools;
 
 namespace E16A1
 {
