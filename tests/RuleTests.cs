@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
+using IA.Common.StandardCommunication;
 using TestLibrary;
 using Xunit;
 
@@ -80,6 +82,42 @@ namespace TestLibrary.Tests
             communicator.C0403SetPCConnection(refused, false);
             Assert.Throws<NotSupportedException>(() => communicator.C0403SetPCConnection(refused));
             Assert.Equal(3, communicator.C0403SetPCConnection(new C0403.Data(3, 0)).internalp0rStatus);
+        }
+
+        [Fact]
+        public void ABlockingSendAnsweredLateTimesOutAndItsReplyAnswersNoLaterSend()
+        {
+            SlowTitan titan = new SlowTitan();
+            IStandardCommunication communication = titan;
+            CmdQueue cmdQueue = new CmdQueue(communication);
+            C0403.C0403 c0403 = new C0403.C0403(ref communication, ref cmdQueue);
+            C040C.C040C c040C = new C040C.C040C(ref communication, ref cmdQueue);
+            C040E.C040E c040E = new C040E.C040E(ref communication, ref cmdQueue);
+            C07A0.C07A0 c07A0 = new C07A0.C07A0(ref communication, ref cmdQueue);
+            C07A1.C07A1 c07A1 = new C07A1.C07A1(ref communication, ref cmdQueue);
+            C07A2.C07A2 c07A2 = new C07A2.C07A2(ref communication, ref cmdQueue);
+            C07A3.C07A3 c07A3 = new C07A3.C07A3(ref communication, ref cmdQueue);
+            C07E0.C07E0 c07E0 = new C07E0.C07E0(ref communication, ref cmdQueue);
+            C0800.C0800 c0800 = new C0800.C0800(ref communication, ref cmdQueue);
+            C4003.C4003 c4003 = new C4003.C4003(ref communication, ref cmdQueue);
+            C8000.C8000 c8000 = new C8000.C8000(ref communication, ref cmdQueue);
+            C8003.C8003 c8003 = new C8003.C8003(ref communication, ref cmdQueue);
+            C8005.C8005 c8005 = new C8005.C8005(ref communication, ref cmdQueue);
+            Func<object>[] sends =
+            {
+                () => c0403.Send(new C0403.Data()), () => c040C.Send(new C040C.Data()), () => c040E.Send(new C040E.Data()),
+                () => c07A0.Send(new C07A0.Data()), () => c07A1.Send(new C07A1.Data()), () => c07A2.Send(new C07A2.Data()),
+                () => c07A3.Send(new C07A3.Data()), () => c07E0.Send(new C07E0.Data()), () => c0800.Send(new C0800.Data()),
+                () => c4003.Send(new C4003.Data()), () => c8000.Send(new byte[1]), () => c8003.Send(13312, new byte[1]), () => c8005.Send(1, new byte[1]),
+            };
+            // The second round has the first round's late replies behind it.
+            for (int round = 0; round < 2; round++)
+            {
+                Task.WaitAll(sends.Select(send => Task.Factory.StartNew(() => Assert.Throws<TimeoutException>(send), TaskCreationOptions.LongRunning)).ToArray());
+                titan.Open.Set();
+                Assert.Equal(0, new C0403.C0403(ref communication, ref cmdQueue).Send(new C0403.Data()).internalp0rStatus);
+                titan.Open.Reset();
+            }
         }
     }
 }

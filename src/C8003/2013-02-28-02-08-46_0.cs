@@ -220,16 +220,24 @@ namespace C8003
 
             cmdQueue.Enqueue(cmd);
 
-            if (isBlocking && cmdHandled.WaitOne(2500))
+            while (isBlocking && cmdHandled.WaitOne(2500))
             {
-                if (cmdQueue.LatestException != null)
+                if (!ReferenceEquals(blockingParameters, parameters))
                 {
-                    throw cmdQueue.LatestException;
+                    continue; // the late reply to an earlier send
+                }
+                if (blockingException != null)
+                {
+                    throw blockingException;
                 }
                 else
                 {
                     return this.blockingData;
                 }
+            }
+            if (isBlocking)
+            {
+                throw new TimeoutException("No reply to 0x" + data.Id.ToString("X4") + " within 2.5 seconds");
             }
             return data;
         }
@@ -345,6 +353,8 @@ namespace C8003
         }
 
         Data blockingData;
+        Parameters blockingParameters;
+        Exception blockingException;
         AutoResetEvent cmdHandled = new AutoResetEvent(false);
 
 		public ep0Module ep0Module;
@@ -357,17 +367,20 @@ namespace C8003
             data.SetParameters(parameters);
             data.SetReplyParameters(replyParameters);
 
+            EventHandler<Args> handler = _Handler;
             if (isBlocking)
             {
                 blockingData = data;
+                blockingException = cmdQueue.LatestException;
+                blockingParameters = parameters;
                 cmdHandled.Set();
 
             }
-            else  if (_Handler != null)
+            else  if (handler != null)
             {
 
                 Args args = new Args(data);
-                _Handler(this, args);
+                handler(this, args);
             }
         }
     }

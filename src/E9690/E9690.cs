@@ -284,9 +284,10 @@ namespace E9690
             data.bulk = new Bulk.Bulk(bulk);
 
             Args args = new Args(data);
-            if (_Handler != null)
+            EventHandler<Args> handler = _Handler;
+            if (handler != null)
             {
-                _Handler(this, args);
+                handler(this, args);
                 if (_isRealTime)
                 {
                     eventHandled.WaitOne(); // allow the application to handle the incoming data until it's done.

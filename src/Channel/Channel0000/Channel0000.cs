@@ -180,6 +180,8 @@ namespace C07A3
 		public event EventHandler<Args> Handler;
 		private AutoResetEvent cmdHandled = new AutoResetEvent(false);
 		Data blockingData;
+		Parameters blockingParameters;
+		Exception blockingException;
 		public ep0Channel ep0Channel;
 		#endregion
 
@@ -204,16 +206,24 @@ namespace C07A3
 
 			cmdQueue.Enqueue(cmdEntry);
 
-			if (isBlocking && cmdHandled.WaitOne(2500))
+			while (isBlocking && cmdHandled.WaitOne(2500))
 			{
-				if (cmdQueue.LatestException != null)
+				if (!ReferenceEquals(blockingParameters, parameters))
 				{
-					throw cmdQueue.LatestException;
+					continue; // the late reply to an earlier send
+				}
+				if (blockingException != null)
+				{
+					throw blockingException;
 				}
 				else
 				{
 					return blockingData;
 				}
+			}
+			if (isBlocking)
+			{
+				throw new TimeoutException("No reply to 0x" + data.Id.ToString("X4") + " within 2.5 seconds");
 			}
 			return data;
 		}
@@ -249,14 +259,17 @@ namespace C07A3
 			if (isBlocking)
 			{
 				blockingData = data;
+				blockingException = cmdQueue.LatestException;
+				blockingParameters = parameters;
 				cmdHandled.Set();
 			}
 			else
 			{
-				if (Handler != null)
+				EventHandler<Args> handler = Handler;
+				if (handler != null)
 				{
 					Args args = new Args(data);
-					Handler(this, args);
+					handler(this, args);
 				}
 			}
 		}

@@ -566,6 +566,8 @@ namespace C07E0
 		public event EventHandler<Args> Handler;
 		private AutoResetEvent cmdHandled = new AutoResetEvent(false);
 		Data blockingData;
+		Parameters blockingParameters;
+		Exception blockingException;
 		public ep0rProbetype ep0rProbetype;
 		public ep1rStereotransducertype ep1rStereotransducertype;
 		public ep2rMono_contra_transducertype ep2rMono_contra_transducertype;
@@ -593,16 +595,24 @@ namespace C07E0
 
 			cmdQueue.Enqueue(cmdEntry);
 
-			if (isBlocking && cmdHandled.WaitOne(2500))
+			while (isBlocking && cmdHandled.WaitOne(2500))
 			{
-				if (cmdQueue.LatestException != null)
+				if (!ReferenceEquals(blockingParameters, parameters))
 				{
-					throw cmdQueue.LatestException;
+					continue; // the late reply to an earlier send
+				}
+				if (blockingException != null)
+				{
+					throw blockingException;
 				}
 				else
 				{
 					return blockingData;
 				}
+			}
+			if (isBlocking)
+			{
+				throw new TimeoutException("No reply to 0x" + data.Id.ToString("X4") + " within 2.5 seconds");
 			}
 			return data;
 		}
@@ -633,14 +643,17 @@ namespace C07E0
 			if (isBlocking)
 			{
 				blockingData = data;
+				blockingException = cmdQueue.LatestException;
+				blockingParameters = parameters;
 				cmdHandled.Set();
 			}
 			else
 			{
-				if (Handler != null)
+				EventHandler<Args> handler = Handler;
+				if (handler != null)
 				{
 					Args args = new Args(data);
-					Handler(this, args);
+					handler(this, args);
 				}
 			}
 		}

@@ -106,6 +106,8 @@ namespace C07A2
 		public event EventHandler<Args> Handler;
 		private AutoResetEvent cmdHandled = new AutoResetEvent(false);
 		Data blockingData;
+		Parameters blockingParameters;
+		Exception blockingException;
 		#endregion
 
 		#region Constructors
@@ -129,16 +131,24 @@ namespace C07A2
 
 			cmdQueue.Enqueue(cmdEntry);
 
-			if (isBlocking && cmdHandled.WaitOne(2500))
+			while (isBlocking && cmdHandled.WaitOne(2500))
 			{
-				if (cmdQueue.LatestException != null)
+				if (!ReferenceEquals(blockingParameters, parameters))
 				{
-					throw cmdQueue.LatestException;
+					continue; // the late reply to an earlier send
+				}
+				if (blockingException != null)
+				{
+					throw blockingException;
 				}
 				else
 				{
 					return blockingData;
 				}
+			}
+			if (isBlocking)
+			{
+				throw new TimeoutException("No reply to 0x" + data.Id.ToString("X4") + " within 2.5 seconds");
 			}
 			return data;
 		}
@@ -170,14 +180,17 @@ namespace C07A2
 			if (isBlocking)
 			{
 				blockingData = data;
+				blockingException = cmdQueue.LatestException;
+				blockingParameters = parameters;
 				cmdHandled.Set();
 			}
 			else
 			{
-				if (Handler != null)
+				EventHandler<Args> handler = Handler;
+				if (handler != null)
 				{
 					Args args = new Args(data);
-					Handler(this, args);
+					handler(this, args);
 				}
 			}
 		}

@@ -38,10 +38,11 @@ namespace E16A0
             Args eventArgs = new Args(args);
 
             // Command
-            if (_Handler != null)
+            EventHandler<Args> handler = _Handler;
+            if (handler != null)
             {
                 // Invoke
-                _Handler(this, eventArgs);
+                handler(this, eventArgs);
 
                 if (_isRealTime == true) { eventHandled.WaitOne(); }
             }

@@ -98,7 +98,7 @@ namespace Bulk
         {
             int i = 0;
             ushort[] value = new ushort[bulk.Length / 2];
-            for (int j = 0; j < bulk.Length; j += 2)
+            for (int j = 0; i < value.Length; j += 2)
             {
                 value[i++] = BitConverter.ToUInt16(bulk, j);
             }
@@ -109,7 +109,7 @@ namespace Bulk
         {
             int i = 0;
             short[] value = new short[bulk.Length / 2];
-            for (int j = 0; j < bulk.Length; j += 2)
+            for (int j = 0; i < value.Length; j += 2)
             {
                 value[i++] = BitConverter.ToInt16(bulk, j);
             }
@@ -120,7 +120,7 @@ namespace Bulk
         {
             int i = 0;
             uint[] value = new uint[bulk.Length / 4];
-            for (int j = 0; j < bulk.Length; j += 4)
+            for (int j = 0; i < value.Length; j += 4)
             {
                 value[i++] = BitConverter.ToUInt32(bulk, j);
             }
@@ -131,7 +131,7 @@ namespace Bulk
         {
             int i = 0;
             int[] value = new int[bulk.Length / 4];
-            for (int j = 0; j < bulk.Length; j += 4)
+            for (int j = 0; i < value.Length; j += 4)
             {
                 value[i++] = BitConverter.ToInt32(bulk, j);
             }
@@ -142,7 +142,7 @@ namespace Bulk
         {
             int i = 0;
             ulong[] value = new ulong[bulk.Length / 8];
-            for (int j = 0; j < bulk.Length; j += 8)
+            for (int j = 0; i < value.Length; j += 8)
             {
                 value[i++] = BitConverter.ToUInt64(bulk, j);
             }
@@ -153,7 +153,7 @@ namespace Bulk
         {
             int i = 0;
             long[] value = new long[bulk.Length / 8];
-            for (int j = 0; j < bulk.Length; j += 8)
+            for (int j = 0; i < value.Length; j += 8)
             {
                 value[i++] = BitConverter.ToInt64(bulk, j);
             }
@@ -164,7 +164,7 @@ namespace Bulk
         {
             int i = 0;
             float[] value = new float[bulk.Length / 4];
-            for (int j = 0; j < bulk.Length; j += 4)
+            for (int j = 0; i < value.Length; j += 4)
             {
                 value[i++] = BitConverter.ToSingle(bulk, j);
             }
@@ -175,7 +175,7 @@ namespace Bulk
         {
             int i = 0;
             double[] value = new double[bulk.Length / 8];
-            for (int j = 0; j < bulk.Length; j += 8)
+            for (int j = 0; i < value.Length; j += 8)
             {
                 value[i++] = BitConverter.ToDouble(bulk, j);
             }

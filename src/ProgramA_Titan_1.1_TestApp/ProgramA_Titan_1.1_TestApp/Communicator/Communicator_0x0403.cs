@@ -140,6 +140,8 @@ namespace C0403
         IStandardCommunication communication;
         public event EventHandler<Args> Handler;
         Data blockingData;
+        Parameters blockingParameters;
+        Exception blockingException;
 
         public ep0Type ep0Type;
         public ep1Monitor ep1Monitor;
@@ -163,16 +165,15 @@ namespace C0403
 
             if (isBlocking)
             {
-                if (cmdHandled.WaitOne(2500))
+                while (cmdHandled.WaitOne(2500))
                 {
-                    if (cmdQueue.LatestException != null)
-                        throw cmdQueue.LatestException;
+                    if (!ReferenceEquals(blockingParameters, p))
+                        continue; // the late reply to an earlier send
+                    if (blockingException != null)
+                        throw blockingException;
                     return blockingData;
                 }
-                else
-                {
-                    return data;
-                }
+                throw new TimeoutException("No reply to 0x" + data.Id.ToString("X4") + " within 2.5 seconds");
             }
             return data;
         }
@@ -192,14 +193,17 @@ namespace C0403
             if (isBlocking)
             {
                 blockingData = data;
+                blockingException = cmdQueue.LatestException;
+                blockingParameters = parameters;
                 cmdHandled.Set();
             }
             else
             {
-                if (Handler != null)
+                EventHandler<Args> handler = Handler;
+                if (handler != null)
                 {
                     Args list = new Args(data);
-                    Handler(this, list);
+                    handler(this, list);
                 }
             }
         }

@@ -259,6 +259,8 @@ namespace C040E
         IStandardCommunication communication;
         public event EventHandler<Args> Handler;
         Data blockingData;
+        Parameters blockingParameters;
+        Exception blockingException;
 
         public ep0Module ep0Module;
         public ep1Feature ep1Feature;
@@ -283,16 +285,15 @@ namespace C040E
 
             if (isBlocking)
             {
-                if (cmdHandled.WaitOne(2500))
+                while (cmdHandled.WaitOne(2500))
                 {
-                    if (cmdQueue.LatestException != null)
-                        throw cmdQueue.LatestException;
+                    if (!ReferenceEquals(blockingParameters, p))
+                        continue; // the late reply to an earlier send
+                    if (blockingException != null)
+                        throw blockingException;
                     return blockingData;
                 }
-                else
-                {
-                    return data;
-                }
+                throw new TimeoutException("No reply to 0x" + data.Id.ToString("X4") + " within 2.5 seconds");
             }
             return data;
         }
@@ -312,14 +313,17 @@ namespace C040E
             if (isBlocking)
             {
                 blockingData = data;
+                blockingException = cmdQueue.LatestException;
+                blockingParameters = parameters;
                 cmdHandled.Set();
             }
             else
             {
-                if (Handler != null)
+                EventHandler<Args> handler = Handler;
+                if (handler != null)
                 {
                     Args list = new Args(data);
-                    Handler(this, list);
+                    handler(this, list);
                 }
             }
         }
