@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using IA.Common.StandardCommunication;
 using TestLibrary;
@@ -82,6 +83,30 @@ namespace TestLibrary.Tests
             communicator.C0403SetPCConnection(refused, false);
             Assert.Throws<NotSupportedException>(() => communicator.C0403SetPCConnection(refused));
             Assert.Equal(3, communicator.C0403SetPCConnection(new C0403.Data(3, 0)).internalp0rStatus);
+        }
+
+        [Fact]
+        public void AFailureStillReachesItsSendWhenTheNextCommandIsAnswered()
+        {
+            SlowTitan titan = new SlowTitan();
+            IStandardCommunication communication = titan;
+            CmdQueue cmdQueue = new CmdQueue(communication);
+            C0403.C0403 c0403 = new C0403.C0403(ref communication, ref cmdQueue);
+            SemaphoreSlim handled = new SemaphoreSlim(0);
+            c0403.Handler += (sender, e) => handled.Release();
+            C0403.Data refused = new C0403.Data(1, 0);
+            refused.Id = 0x0404;
+            // Each round races the answer to the next command against the failed send's reading of its failure.
+            for (int i = 0; i < 20; i++)
+            {
+                Task<Exception> failure = Task.Factory.StartNew(() => Record.Exception(() => c0403.Send(refused)), TaskCreationOptions.LongRunning);
+                Assert.True(titan.Arrived.Wait(5000));
+                c0403.Send(new C0403.Data(2, 0), false);
+                titan.Open.Set();
+                Assert.IsType<NotSupportedException>(Titan.Await(failure));
+                Assert.True(handled.Wait(5000));
+                titan.Open.Reset();
+            }
         }
 
         [Fact]
