@@ -964,9 +964,9 @@ namespace TestLibrary {
 
 
         public void SetupEventReceivers() {
-        communication.SetEventReceiver(38544, (NewRealtimeEventDelegate)E9690.OnEvent);
-		communication.SetEventReceiver(5792, (NewRealtimeEventDelegate)E16A0.OnEvent);
-		communication.SetEventReceiver(5793, (NewRealtimeEventDelegate)E16A1.OnEvent);
+        communication.SetEventReceiver(38544, E9690.OnEvent);
+		communication.SetEventReceiver(5792, E16A0.OnEvent);
+		communication.SetEventReceiver(5793, E16A1.OnEvent);
         }
 
 

@@ -53,7 +53,7 @@ namespace C0403
         public Data()
         {
             id = 1027;
-            SetParameters((short)0, (short)0);
+            SetParameters(0, 0);
         }
         public Data(Int16 p0Type, Int16 p1Monitor)
         {

@@ -49,7 +49,7 @@ namespace C040C
         public Data()
         {
             id = 1036;
-            SetParameters((SByte)0);
+            SetParameters(0);
         }
         public Data(SByte p0Code)
         {

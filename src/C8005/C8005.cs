@@ -66,7 +66,7 @@ namespace C8005
             parameters.Position = 0;
 
                         
-            internalp0Length = (Int16)parameters.ReadInt16(); 
+            internalp0Length = parameters.ReadInt16(); 
         
         }
 

@@ -85,11 +85,11 @@ namespace E16A0
             parameters.Position = 0;
 
                         
-            internalp0Mainboardpressuresensor = (Int16)parameters.ReadInt16(); 
+            internalp0Mainboardpressuresensor = parameters.ReadInt16(); 
                         
-            internalp1Safetypressuresensor = (Int16)parameters.ReadInt16(); 
+            internalp1Safetypressuresensor = parameters.ReadInt16(); 
                         
-            internalp2S_B_pre_amppressuresensor = (Int16)parameters.ReadInt16(); 
+            internalp2S_B_pre_amppressuresensor = parameters.ReadInt16(); 
         
         }
 

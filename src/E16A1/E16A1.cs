@@ -15,7 +15,7 @@ namespace E16A1
         // Encoder
         public Data()
         {
-            id = (UInt16)5793;
+            id = 5793;
 
             // Set Parameters
             SetParameters();

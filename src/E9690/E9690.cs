@@ -132,17 +132,17 @@ namespace E9690
             parameters.Position = 0;
 
                         
-            internalp0Bulksizeinbytes = (Int16)parameters.ReadInt16(); 
+            internalp0Bulksizeinbytes = parameters.ReadInt16(); 
                         
-            internalp1BulksizeMSB_notused_ = (Int16)parameters.ReadInt16(); 
+            internalp1BulksizeMSB_notused_ = parameters.ReadInt16(); 
                         
-            internalp2Blockscalingfactor = (Single)parameters.ReadSingle(); 
+            internalp2Blockscalingfactor = parameters.ReadSingle(); 
                         
-            internalp3MainboardpressuresensorADCvalue_12bit_ = (Int16)parameters.ReadInt16(); 
+            internalp3MainboardpressuresensorADCvalue_12bit_ = parameters.ReadInt16(); 
                         
-            internalp4SafetypressuresensorADCvalue_12bit_ = (Int16)parameters.ReadInt16(); 
+            internalp4SafetypressuresensorADCvalue_12bit_ = parameters.ReadInt16(); 
                         
-            internalp5S_B_pre_amppressuresensorADCvalue_12bit_ = (Int16)parameters.ReadInt16(); 
+            internalp5S_B_pre_amppressuresensorADCvalue_12bit_ = parameters.ReadInt16(); 
         
         }
 
