@@ -837,8 +837,7 @@ namespace TestLibrary {
         /// <param name="filename">The name of the file if the command contains bulk</param>
         /// <param name="readSize">Length of bulk to read. If zero, reads the entire file.</param>
         public void SetRealTimeEventReceiver(ushort cmdId, string filename, uint readSize) {
-            FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
-            new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), fs, readSize);
+            new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), new FileStream(filename, FileMode.Open, FileAccess.Read), readSize);
         }
 
         /// <summary>
@@ -848,9 +847,7 @@ namespace TestLibrary {
         /// <param name="bulk">The data to be transfered with the command/message.</param>
         /// <param name="readSize">Length of bulk to read. If zero, reads the entire bulk.</param>
         public void SetRealTimeEventReceiver(ushort cmdId, byte[] bulk, uint readSize) {
-            Bulk.Bulk b = new Bulk.Bulk(bulk);
-			System.IO.Stream stream = b.GetStream(); 
-			new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), stream, readSize);
+            new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), new Bulk.Bulk(bulk).GetStream(), readSize);
         }
 
         /// <summary>
@@ -860,9 +857,7 @@ namespace TestLibrary {
         /// <param name="bulk">The data to be transfered with the command/message.</param>
         /// <param name="readSize">Length of bulk to read. If zero, reads the entire bulk.</param>
         public void SetRealTimeEventReceiver(ushort cmdId, sbyte[] bulk, uint readSize) {
-            Bulk.Bulk b = new Bulk.Bulk(bulk);
-			System.IO.Stream stream = b.GetStream(); 
-			new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), stream, readSize);
+            new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), new Bulk.Bulk(bulk).GetStream(), readSize);
         }
 
         /// <summary>
@@ -872,9 +867,7 @@ namespace TestLibrary {
         /// <param name="bulk">The data to be transfered with the command/message.</param>
         /// <param name="readSize">Length of bulk to read. If zero, reads the entire bulk.</param>
         public void SetRealTimeEventReceiver(ushort cmdId, ushort[] bulk, uint readSize) {
-            Bulk.Bulk b = new Bulk.Bulk(bulk);
-			System.IO.Stream stream = b.GetStream(); 
-			new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), stream, readSize);
+            new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), new Bulk.Bulk(bulk).GetStream(), readSize);
         }
 
         /// <summary>
@@ -884,9 +877,7 @@ namespace TestLibrary {
         /// <param name="bulk">The data to be transfered with the command/message.</param>
         /// <param name="readSize">Length of bulk to read. If zero, reads the entire bulk.</param>
         public void SetRealTimeEventReceiver(ushort cmdId, short[] bulk, uint readSize) {
-            Bulk.Bulk b = new Bulk.Bulk(bulk);
-			System.IO.Stream stream = b.GetStream(); 
-			new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), stream, readSize);
+            new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), new Bulk.Bulk(bulk).GetStream(), readSize);
         }
 
         /// <summary>
@@ -896,9 +887,7 @@ namespace TestLibrary {
         /// <param name="bulk">The data to be transfered with the command/message.</param>
         /// <param name="readSize">Length of bulk to read. If zero, reads the entire bulk.</param>
         public void SetRealTimeEventReceiver(ushort cmdId, uint[] bulk, uint readSize) {
-            Bulk.Bulk b = new Bulk.Bulk(bulk);
-			System.IO.Stream stream = b.GetStream(); 
-			new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), stream, readSize);
+            new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), new Bulk.Bulk(bulk).GetStream(), readSize);
         }
 
         /// <summary>
@@ -908,9 +897,7 @@ namespace TestLibrary {
         /// <param name="bulk">The data to be transfered with the command/message.</param>
         /// <param name="readSize">Length of bulk to read. If zero, reads the entire bulk.</param>
         public void SetRealTimeEventReceiver(ushort cmdId, int[] bulk, uint readSize) {
-            Bulk.Bulk b = new Bulk.Bulk(bulk);
-			System.IO.Stream stream = b.GetStream(); 
-			new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), stream, readSize);
+            new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), new Bulk.Bulk(bulk).GetStream(), readSize);
         }
 
         /// <summary>
@@ -920,9 +907,7 @@ namespace TestLibrary {
         /// <param name="bulk">The data to be transfered with the command/message.</param>
         /// <param name="readSize">Length of bulk to read. If zero, reads the entire bulk.</param>
         public void SetRealTimeEventReceiver(ushort cmdId, ulong[] bulk, uint readSize) {
-            Bulk.Bulk b = new Bulk.Bulk(bulk);
-			System.IO.Stream stream = b.GetStream(); 
-			new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), stream, readSize);
+            new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), new Bulk.Bulk(bulk).GetStream(), readSize);
         }
 
         /// <summary>
@@ -932,9 +917,7 @@ namespace TestLibrary {
         /// <param name="bulk">The data to be transfered with the command/message.</param>
         /// <param name="readSize">Length of bulk to read. If zero, reads the entire bulk.</param>
         public void SetRealTimeEventReceiver(ushort cmdId, long[] bulk, uint readSize) {
-            Bulk.Bulk b = new Bulk.Bulk(bulk);
-			System.IO.Stream stream = b.GetStream(); 
-			new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), stream, readSize);
+            new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), new Bulk.Bulk(bulk).GetStream(), readSize);
         }
 
         /// <summary>
@@ -944,9 +927,7 @@ namespace TestLibrary {
         /// <param name="bulk">The data to be transfered with the command/message.</param>
         /// <param name="readSize">Length of bulk to read. If zero, reads the entire bulk.</param>
         public void SetRealTimeEventReceiver(ushort cmdId, float[] bulk, uint readSize) {
-            Bulk.Bulk b = new Bulk.Bulk(bulk);
-			System.IO.Stream stream = b.GetStream(); 
-			new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), stream, readSize);
+            new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), new Bulk.Bulk(bulk).GetStream(), readSize);
         }
 
         /// <summary>
@@ -956,9 +937,7 @@ namespace TestLibrary {
         /// <param name="bulk">The data to be transfered with the command/message.</param>
         /// <param name="readSize">Length of bulk to read. If zero, reads the entire bulk.</param>
         public void SetRealTimeEventReceiver(ushort cmdId, double[] bulk, uint readSize) {
-            Bulk.Bulk b = new Bulk.Bulk(bulk);
-			System.IO.Stream stream = b.GetStream(); 
-			new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), stream, readSize);
+            new RealTimeHandler( communication, interpreter.GetCommandDefinition(cmdId), new Bulk.Bulk(bulk).GetStream(), readSize);
         }
 
 
