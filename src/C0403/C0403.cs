@@ -202,8 +202,8 @@ namespace C0403
                 EventHandler<Args> handler = Handler;
                 if (handler != null)
                 {
-                    Args list = new Args(data);
-                    handler(this, list);
+                    Args args = new Args(data);
+                    handler(this, args);
                 }
             }
         }

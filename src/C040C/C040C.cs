@@ -193,8 +193,8 @@ namespace C040C
                 EventHandler<Args> handler = Handler;
                 if (handler != null)
                 {
-                    Args list = new Args(data);
-                    handler(this, list);
+                    Args args = new Args(data);
+                    handler(this, args);
                 }
             }
         }

@@ -322,8 +322,8 @@ namespace C040E
                 EventHandler<Args> handler = Handler;
                 if (handler != null)
                 {
-                    Args list = new Args(data);
-                    handler(this, list);
+                    Args args = new Args(data);
+                    handler(this, args);
                 }
             }
         }

@@ -3,7 +3,6 @@ using System.Threading;
 using System.IO;
 using IA.Common.StandardCommunication;
 using TestLibrary;
-using IMP = Bulk.Bulk;
 
 namespace C4003
 {
@@ -23,7 +22,7 @@ namespace C4003
 		private UInt16 id;
 
         public  Int16 internalp0Module;
-        public IMP bulk;
+        public Bulk.Bulk bulk;
 
 
         public UInt16 Id
@@ -165,7 +164,7 @@ namespace C4003
 			Parameters parameters = data.GetParameters();
 			if (data.bulk == null)
             {
-                data.bulk = new IMP();    
+                data.bulk = new Bulk.Bulk();    
             }           
             CmdEntry cmdEntry = new CmdEntry(data.Id, parameters, data.bulk.GetStream(), 0, Callback, isBlocking);
 
@@ -199,7 +198,7 @@ namespace C4003
 			bool isBlocking = true)
 		{
 			Data d = new Data(p0Module);
-            d.bulk = new IMP();
+            d.bulk = new Bulk.Bulk();
 			d = Send(d, isBlocking);
 			d.bulk.ToFile(bulkPath);
 			return d;
@@ -211,7 +210,7 @@ namespace C4003
 		{
 			Data d = new Data(
 				p0Module);
-			d.bulk = new IMP();
+			d.bulk = new Bulk.Bulk();
 			return Send(d, isBlocking);
 		}
 
@@ -228,7 +227,7 @@ namespace C4003
 
 			data.SetParameters(parameters);
 			data.SetReplyParameters(replyParameters);
-			data.bulk = new IMP(bulk);
+			data.bulk = new Bulk.Bulk(bulk);
 			
 			if (isBlocking)
 			{

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using IA.Common.StandardCommunication;
-using E16A1;
 
 namespace E16A0
 {
@@ -31,11 +30,11 @@ namespace E16A0
         public void OnEvent(UInt16 id, ref IA.Common.StandardCommunication.Parameters parameters, System.IO.Stream bulk, Int32 bulkLength)
         {   
             // Read 
-            Data args = new Data();
-            args.Id = id;
-            args.SetParameters(parameters);
+            Data data = new Data();
+            data.Id = id;
+            data.SetParameters(parameters);
 
-            Args eventArgs = new Args(args);
+            Args eventArgs = new Args(data);
 
             // Command
             EventHandler<Args> handler = _Handler;

@@ -84,11 +84,11 @@ namespace E16A1
         public void OnEvent(UInt16 id, ref IA.Common.StandardCommunication.Parameters parameters, System.IO.Stream bulk, Int32 bulkLength)
         {   
             // Read 
-            Data args = new Data();
-            args.Id = id;
-            args.SetParameters(parameters);
+            Data data = new Data();
+            data.Id = id;
+            data.SetParameters(parameters);
 
-            Args eventArgs = new Args(args);
+            Args eventArgs = new Args(data);
 
             // Command
             EventHandler<Args> handler = _Handler;
